@@ -133,7 +133,7 @@ namespace AnalyzeFIT
                     aNumeric.Minimum = 0;
                     aNumeric.Maximum = 100;
                     aNumeric.DecimalPlaces = 1;
-                    aNumeric.AutoSize = true;
+                    // Left at its default size: Mono sizes an AutoSize NumericUpDown to 20 x 4 pixels.
                     // Value changes share the checkbox handler, so any change redraws the chart.
                     aNumeric.ValueChanged += aCheckBox_CheckedChanged;
 
@@ -211,7 +211,6 @@ namespace AnalyzeFIT
             // Curves and Y2 axes are rebuilt from scratch on each refresh.
             aPane.CurveList.Clear();
             aPane.Y2AxisList.Clear();
-            zedGraphControl1.AxisChange();
             zedGraphControl1.Invalidate();
             zedGraphControl1.Refresh();
 
@@ -369,7 +368,9 @@ namespace AnalyzeFIT
             // Keeps tick labels at their real values instead of a scaled magnitude.
             aPane.XAxis.Scale.MagAuto = false;
 
-            zedGraphControl1.AxisChange();
+            // ZedGraph's AxisChange needs a Y2 axis when no curve has data, so with no channel
+            // checked the scales are left as they are.
+            if (aPane.Y2AxisList.Count > 0) zedGraphControl1.AxisChange();
             zedGraphControl1.Invalidate();
             zedGraphControl1.Refresh();
 
@@ -377,9 +378,8 @@ namespace AnalyzeFIT
         }
         public void openFIT(string filename)
         {
-            // Unlike AddFit, a repeated file name makes Dictionary.Add throw here.
             ProcessFIT afit = new ProcessFIT(filename);
-            fits.Add(afit.file, afit);
+            AddFit(afit);
             RefreshGraphs();
         }
         private Coloring GetColor(int num)

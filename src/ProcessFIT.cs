@@ -84,6 +84,7 @@ namespace AnalyzeFIT
 				// OnMesg gets every message; the typed handlers below only write summary lines and
 				// counts.
 				mesgBroadcaster.MesgEvent += new MesgEventHandler(OnMesg);
+				mesgBroadcaster.MesgEvent += new MesgEventHandler(OnMesg_debug);
 
 				mesgBroadcaster.FileIdMesgEvent += new MesgEventHandler(OnFileIDMesg);
 				mesgBroadcaster.UserProfileMesgEvent += new MesgEventHandler(OnUserProfileMesg);

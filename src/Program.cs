@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace AnalyzeFIT
@@ -28,8 +29,15 @@ namespace AnalyzeFIT
 
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
-			// The resolver must already be registered here, before any type from an embedded
-			// assembly is first used.
+			Run(margs);
+		}
+
+		// The resolver must already be registered here, before any type from an embedded
+		// assembly is first used. Mono loads the window's field types when it compiles the
+		// method that creates the window, so that method is kept apart from Main.
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		static void Run(string[] margs)
+		{
 			Application.Run(new AnalyzeFIT(margs));
 		}
 	}
