@@ -279,15 +279,16 @@ namespace AnalyzeFIT
                                 {
                                     // val is reused for the distance; the plotted y still comes
                                     // from smoothTmp[i]. For example, 2500 m gives x = 2.5 km.
-                                    val = afit.DistanceMeters[i];
+                                    // A file without distance gets no points.
+                                    val = i < afit.DistanceMeters.Count ? afit.DistanceMeters[i] : null;
                                     double km = 1000;
                                     xvar = val / km;
                                 }
                                 else
                                 {
                                     // The x channel is indexed by the same sample number as the
-                                    // plotted channel.
-                                    xvar = afit.data[XAxis][i];
+                                    // plotted channel. A file without that channel gets no points.
+                                    xvar = afit.data.ContainsKey(XAxis) ? afit.data[XAxis][i] : null;
                                 }
                                 if (xvar.HasValue)
                                 {
@@ -331,8 +332,8 @@ namespace AnalyzeFIT
                             aPane.YAxis.Scale.Align = AlignP.Inside;
                             // The scale is widened by 0.1% around the recorded range, for example
                             // 150..180 becomes 149.85..180.18.
-                            aPane.YAxis.Scale.Min = afit.minimums[column.Key] * 0.999;
-                            aPane.YAxis.Scale.Max = afit.maximums[column.Key] * 1.001;
+                            aPane.YAxis.Scale.Min = afit.minimums[column.Key] - Math.Abs(afit.minimums[column.Key]) * 0.001;
+                            aPane.YAxis.Scale.Max = afit.maximums[column.Key] + Math.Abs(afit.maximums[column.Key]) * 0.001;
                         }
                         else
                         {
@@ -354,8 +355,8 @@ namespace AnalyzeFIT
                             axis.MajorTic.IsOpposite = false;
                             axis.MinorTic.IsOpposite = false;
                             axis.Scale.Align = AlignP.Inside;
-                            axis.Scale.Min = afit.minimums[column.Key] * 0.999;
-                            axis.Scale.Max = afit.maximums[column.Key] * 1.001;
+                            axis.Scale.Min = afit.minimums[column.Key] - Math.Abs(afit.minimums[column.Key]) * 0.001;
+                            axis.Scale.Max = afit.maximums[column.Key] + Math.Abs(afit.maximums[column.Key]) * 0.001;
                             axis.Type = AxisType.Linear;
                             aPane.Y2AxisList.Add(axis);
                         }

@@ -29,8 +29,8 @@ namespace AnalyzeFIT
 		private SortedDictionary<string, string> DebugAnalysis = new SortedDictionary<string, string>();
 
 		/// <summary>
-		/// A series first seen at record k has entries from record k onward only, so it lines up
-		/// with the end of TimeStamps, not its start.
+		/// Every series has one entry per timestamp: one first seen at record k starts with k nulls,
+		/// so index i belongs to TimeStamps[i].
 		/// </summary>
 		public Dictionary<string, List<double?>> data = new Dictionary<string, List<double?>>();
 		public List<double?> DistanceMeters = new List<double?>();
@@ -179,10 +179,11 @@ namespace AnalyzeFIT
 							Increment(FieldCounts, fieldName);
 
 							double result = double.Parse(value);
-							// Add throws if a name repeats within a record, including a field that
-							// has more than one value.
-							ParserRecord.Add(fieldName, result);
-							if (!ParserMasterFields.Contains(fieldName)) ParserMasterFields.Add(fieldName);
+							// A field with more than one value keys each value after the first by its
+							// index (HeartRate_1), so no name repeats within a record.
+							string valueName = i == 0 ? fieldName : fieldName + "_" + i;
+							ParserRecord.Add(valueName, result);
+							if (!ParserMasterFields.Contains(valueName)) ParserMasterFields.Add(valueName);
 						}
 					}
 				}
@@ -205,8 +206,9 @@ namespace AnalyzeFIT
 					if (MesgName == "Record")
 					{
 						double result = double.Parse(value);
-						ParserRecord.Add(fieldName, result);
-						if (!ParserMasterFields.Contains(fieldName)) ParserMasterFields.Add(fieldName);
+						string valueName = i == 0 ? fieldName : fieldName + "_" + i;
+						ParserRecord.Add(valueName, result);
+						if (!ParserMasterFields.Contains(valueName)) ParserMasterFields.Add(valueName);
 					}
 				}
 			}
@@ -216,7 +218,7 @@ namespace AnalyzeFIT
 				{
 					TimeStamps.Add(ScratchTimestamp.Value);
 					// Every known field gets an entry for every timestamped record, null when
-					// absent, which keeps the series the same length from then on.
+					// absent, which keeps each series as long as TimeStamps.
 					foreach (string key in ParserMasterFields)
 					{
 						double? value = null;
@@ -225,13 +227,15 @@ namespace AnalyzeFIT
 						// Distance is kept apart and never enters data, minimums or maximums.
 						if (key == "Distance")
 						{
+							// Like every series, distance starts with a null for each earlier timestamp.
+							if (DistanceMeters.Count == 0) DistanceMeters.AddRange(new double?[TimeStamps.Count - 1]);
 							DistanceMeters.Add(value);
 						}
 						else
 						{
 							if (!data.ContainsKey(key))
 							{
-								data.Add(key, new List<double?>());
+								data.Add(key, new List<double?>(new double?[TimeStamps.Count - 1]));
 								// Sentinels let the first value replace them; a series that is all
 								// null keeps them.
 								minimums.Add(key, double.MaxValue);
@@ -534,12 +538,11 @@ namespace AnalyzeFIT
 			}
 			foreach (string key in SmO2SensorKeys)
 			{
-				// Each sensor's SmO2 series needs a matching THb series under the same name;
-				// without one the lookup throws.
+				// Each sensor's SmO2 series is split only where a THb series has the same name.
 				string thbKey = key.Replace("SmO2", "THb");
 				string o2hbKey = key.Replace("SmO2", "O2Hb");
 				string hhbKey = key.Replace("SmO2", "HHb");
-				EnrichSmO2(data[key], data[thbKey], key, thbKey, o2hbKey, hhbKey);
+				if (data.ContainsKey(thbKey)) EnrichSmO2(data[key], data[thbKey], key, thbKey, o2hbKey, hhbKey);
 			}
 		}
 
@@ -554,11 +557,11 @@ namespace AnalyzeFIT
 			minimums[smo2_key] = 0;
 			maximums[smo2_key] = 100;
 			double minimum = double.MaxValue;
-			// thb_list must be at least as long as smo2_list, or indexing throws.
+			// Both lists hold one entry per timestamp, so index i is the same record in each.
 			for (int i = 0; i < smo2_list.Count; i++)
 			{
-				// Rows where either input is null are skipped, so the derived lists can be shorter
-				// than TimeStamps and no longer aligned by index.
+				// Rows where either input is null get null, so the derived lists stay aligned with
+				// TimeStamps.
 				if (smo2_list[i] != null && thb_list[i] != null)
 				{
 					double smo2 = smo2_list[i].Value / 100.0;
@@ -569,6 +572,11 @@ namespace AnalyzeFIT
 					data[HHb_key].Add(HHb);
 					minimum = Math.Min(minimum, O2Hb);
 					minimum = Math.Min(minimum, HHb);
+				}
+				else
+				{
+					data[O2Hb_key].Add(null);
+					data[HHb_key].Add(null);
 				}
 			}
 			minimum = 0.0;

@@ -51,7 +51,7 @@ namespace AnalyzeFIT.Tests
 		[Fact]
 		public void EachXAxisChoiceDrawsTheCheckedChannels()
 		{
-			using (AnalyzeFIT window = new AnalyzeFIT(new[] { "samples/ride.fit" }))
+			using (AnalyzeFIT window = new AnalyzeFIT(new[] { "samples/ride.fit", "cases/arrays.fit" }))
 			{
 				ComboBox xAxis = Find<ComboBox>(window, "XAxisComboBox1");
 				GraphPane pane = Find<ZedGraphControl>(window, "zedGraphControl1").GraphPane;
@@ -79,6 +79,13 @@ namespace AnalyzeFIT.Tests
 				Assert.StartsWith("HeartRate r2:", pane.CurveList[1].Label.Text);
 				Assert.Equal("Power r2:1", pane.CurveList[3].Label.Text);
 
+				// arrays.fit has neither Power nor Distance, so its channel gets no points.
+				Cell<CheckBox>(window, "HeartRate", 2).Checked = true;
+				Assert.Equal(0, pane.CurveList[4].Points.Count);
+				xAxis.SelectedItem = "Distance";
+				Assert.Equal(0, pane.CurveList[2].Points.Count);
+
+				Cell<CheckBox>(window, "HeartRate", 2).Checked = false;
 				Cell<CheckBox>(window, "HeartRate", 0).Checked = false;
 				Cell<CheckBox>(window, "Power", 0).Checked = false;
 				Assert.Empty(pane.CurveList);

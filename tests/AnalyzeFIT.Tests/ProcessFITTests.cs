@@ -40,6 +40,18 @@ namespace AnalyzeFIT.Tests
 			Assert.Contains("Field HeartRate count 235", ride.summary);
 			Assert.Contains("Field Developer field SmO2 Sensor on Left Leg (%) count 120", ride.summary);
 			Assert.Contains("Steps 5000", new ProcessFIT("samples/run.fit").summary);
+
+			// Each value of an array field gets a series; a series that starts late, and distance,
+			// hold nulls for the earlier timestamps.
+			ProcessFIT arrays = new ProcessFIT("cases/arrays.fit");
+			Assert.Equal(new double?[] { 120, 121 }, arrays.data["HeartRate"]);
+			Assert.Equal(new double?[] { 7, 9 }, arrays.data["unknown_69"]);
+			Assert.Equal(new double?[] { 142, 141 }, arrays.data["unknown_69_1"]);
+			Assert.Equal(new double?[] { 40, 41 }, arrays.data["Pedal Force IQ"]);
+			Assert.Equal(new double?[] { 42, 43 }, arrays.data["Pedal Force IQ_1"]);
+			ProcessFIT gaps = new ProcessFIT("cases/gaps.fit");
+			Assert.Equal(new double?[] { null, 12, 10 }, gaps.data["TotalHemoglobinConc"]);
+			Assert.Equal(new double?[] { null, 5, 10 }, gaps.DistanceMeters);
 		}
 
 		[Fact]
@@ -57,6 +69,12 @@ namespace AnalyzeFIT.Tests
 			Assert.Null(ride.data["Slope"][0]);
 			Assert.InRange(ride.data["Slope"].Take(30).Average().Value, 4, 10);
 			Assert.InRange(ride.data["Slope"].Skip(60).Take(30).Average().Value, -10, -4);
+
+			// Records lacking either input get null; a sensor without its THb twin is not split.
+			ProcessFIT gaps = new ProcessFIT("cases/gaps.fit");
+			Assert.Equal(new double?[] { null, 3, null }, gaps.data["O2Hb"]);
+			Assert.Equal(new double?[] { null, 9, null }, gaps.data["HHb"]);
+			Assert.False(gaps.data.ContainsKey("O2Hb Sensor on Right Leg IQ"));
 		}
 
 		[Fact]
