@@ -93,11 +93,11 @@ namespace AnalyzeFIT
                 // and column 5 for smoothing boxes.
                 int startCol = 2 * (fits.Count - 1);
 
-                Button anE = new Button();
-                anE.Text = aProcessFIT.file;
-                anE.AutoSize = true;
-                anE.Click += fileButton_Click;
-                tableLayoutPanel1.Controls.Add(anE, startCol, 0);
+                Button aButton = new Button();
+                aButton.Text = aProcessFIT.file;
+                aButton.AutoSize = true;
+                aButton.Click += fileButton_Click;
+                tableLayoutPanel1.Controls.Add(aButton, startCol, 0);
 
 
                 // Makes sure column startCol exists, then always adds one more for the smoothing
@@ -223,20 +223,20 @@ namespace AnalyzeFIT
 
             DateTime? globalMinTime = null;
             DateTime? globalMaxTime = null;
-            int fitsAdded = 0;
-            int fitsCount = 0;
+            int curvesAdded = 0;
+            int fitIndex = 0;
             // The x range over every plotted point of every file, used to fix the x scale and to
             // span regression lines.
             double lowest = double.MaxValue;
             double highest = double.MinValue;
-            foreach (var fIT in fits)
+            foreach (var fitEntry in fits)
             {
-                ProcessFIT afit = fIT.Value;
-                // fitsCount is the position of this file in the parallel Checkboxes and Smoothers
+                ProcessFIT afit = fitEntry.Value;
+                // fitIndex is the position of this file in the parallel Checkboxes and Smoothers
                 // lists.
-                Dictionary<string, CheckBox> aChecklist = Checkboxes[fitsCount];
-                Dictionary<string, NumericUpDown> aSmooth = Smoothers[fitsCount];
-                fitsCount++;
+                Dictionary<string, CheckBox> aChecklist = Checkboxes[fitIndex];
+                Dictionary<string, NumericUpDown> aSmooth = Smoothers[fitIndex];
+                fitIndex++;
 
                 // Needs at least one timestamp per file.
                 DateTime Time1 = afit.TimeStamps[0];
@@ -299,7 +299,7 @@ namespace AnalyzeFIT
                             }
                         }
                         // Colour follows the count of curves drawn so far, not the file.
-                        Coloring aColoring = GetColor(fitsAdded);
+                        Coloring aColoring = GetColor(curvesAdded);
                         LineItem myCurve;
                         LineItem RegressionPlot = null;
                         if (CurvesAreLines)
@@ -313,15 +313,15 @@ namespace AnalyzeFIT
                             Utils.LinearRegression(pairs, out double RSquare, out double Intercept, out double Slope);
                             myCurve = aPane.AddCurve(column.Key, pairs, aColoring.color, SymbolType.Default);
                             myCurve.Line.IsVisible = false;
-                            string yAxisTitle = string.Format("{0} r2:{1:#.####}", column.Key, RSquare);
+                            string regressionLabel = string.Format("{0} r2:{1:#.####}", column.Key, RSquare);
                             // The regression line spans lowest to highest as built up so far,
                             // which includes points of earlier curves.
                             PointPairList regression = pairs.LinearRegression(pairs, pairs.Count, lowest, highest);
-                            RegressionPlot = aPane.AddCurve(yAxisTitle, regression, aColoring.color, SymbolType.None);
+                            RegressionPlot = aPane.AddCurve(regressionLabel, regression, aColoring.color, SymbolType.None);
                             myCurve.Line.Width = aColoring.thickness;
                             myCurve.Symbol.Fill = new Fill(Color.White);
                         }
-                        if (fitsAdded == 0 && HaveYAxis)
+                        if (curvesAdded == 0 && HaveYAxis)
                         {
                             aPane.YAxis.Title.Text = column.Key;
                             aPane.YAxis.Scale.FontSpec.FontColor = aColoring.color;
@@ -340,11 +340,11 @@ namespace AnalyzeFIT
                             myCurve.IsY2Axis = true;
                             // With HaveYAxis false, curve n uses Y2 axis n, which is added just
                             // below in the same order.
-                            myCurve.YAxisIndex = HaveYAxis ? fitsAdded - 1 : fitsAdded;
+                            myCurve.YAxisIndex = HaveYAxis ? curvesAdded - 1 : curvesAdded;
                             if (RegressionPlot != null)
                             {
                                 RegressionPlot.IsY2Axis = true;
-                                RegressionPlot.YAxisIndex = HaveYAxis ? fitsAdded - 1 : fitsAdded;
+                                RegressionPlot.YAxisIndex = HaveYAxis ? curvesAdded - 1 : curvesAdded;
                             }
                             Y2Axis axis = new Y2Axis(column.Key);
                             axis.IsVisible = true;
@@ -360,7 +360,7 @@ namespace AnalyzeFIT
                             axis.Type = AxisType.Linear;
                             aPane.Y2AxisList.Add(axis);
                         }
-                        fitsAdded++;
+                        curvesAdded++;
                     }
                 }
             }
