@@ -292,9 +292,9 @@ namespace AnalyzeFIT
                                 }
                                 if (xvar.HasValue)
                                 {
-                                    pairs.Add((double)xvar.Value, (double)smoothTmp[i].Value);
-                                    lowest = Math.Min(lowest, (double)xvar.Value);
-                                    highest = Math.Max(highest, (double)xvar.Value);
+                                    pairs.Add(xvar.Value, smoothTmp[i].Value);
+                                    lowest = Math.Min(lowest, xvar.Value);
+                                    highest = Math.Max(highest, xvar.Value);
                                 }
                             }
                         }
@@ -414,8 +414,7 @@ namespace AnalyzeFIT
             var abutton = (Button)sender;
             // The button text is the file key used in fits.
             ProcessFIT aFit = fits[abutton.Text];
-            string msg = aFit.summary;
-            MessageBox.Show(msg);
+            MessageBox.Show(aFit.summary);
         }
 
     }

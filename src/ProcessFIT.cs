@@ -147,14 +147,13 @@ namespace AnalyzeFIT
 			string MesgName = e.mesg.Name;
 			foreach (var field in e.mesg.Fields)
 			{
-				string fieldName = field.GetName().ToString();
+				string fieldName = field.GetName();
 				// Appending the field number keeps several unknown fields in one record from
 				// colliding as keys.
 				if (fieldName.ToLower() == "unknown")
 				{
 					fieldName = fieldName + "_" + field.Num;
 				}
-				string fieldNum = field.Num.ToString();
 
 				for (int i = 0; i < field.GetNumValues(); i++)
 				{
@@ -190,15 +189,13 @@ namespace AnalyzeFIT
 			}
 			foreach (var field in e.mesg.DeveloperFields)
 			{
-				string fieldName = field.GetName().ToString();
+				string fieldName = field.GetName();
 				if (fieldName.ToLower() == "unknown")
 				{
 					fieldName = fieldName + "_" + field.Num;
 				}
 				// The suffix keeps developer fields apart from native fields of the same name.
 				fieldName += " IQ";
-
-				string fieldNum = field.Num.ToString();
 
 				for (int i = 0; i < field.GetNumValues(); i++)
 				{
@@ -319,10 +316,6 @@ namespace AnalyzeFIT
 				SummaryFile.WriteLine("\tSerialNumber {0}", myFileIDMsg.GetSerialNumber());
 				SummaryFile.WriteLine("\tNumber {0}", myFileIDMsg.GetNumber());
 				SummaryFile.WriteLine("\tTimeCreated {0}", myFileIDMsg.GetTimeCreated());
-				if (myFileIDMsg.GetTimeCreated() != null)
-				{
-					Dynastream.Fit.DateTime timestamp = new Dynastream.Fit.DateTime(myFileIDMsg.GetTimeCreated().GetTimeStamp());
-				}
 			}
 			catch (FitException ex)
 			{
